@@ -1,0 +1,26 @@
+using UnityEngine;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+
+namespace BranoRio
+{
+    public static class DataHelper 
+    {
+        public static byte[] ObjectToByteArray<T>(T target)
+        {
+            var bf = new BinaryFormatter();
+            var ms = new MemoryStream();
+            bf.Serialize(ms, target);
+
+            return ms.ToArray();
+        }
+
+        public static T ByteArrayToObject<T>(byte[] data)
+        {
+            var ms = new MemoryStream(data);
+            var bf = new BinaryFormatter();
+
+            return (T)bf.Deserialize(ms);
+        }
+    }
+}
