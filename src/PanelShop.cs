@@ -24,7 +24,7 @@ public class PanelShop : MonoBehaviour {
 		OnClickShop (0);
 	}
 
-	void OnClickShop(int argIndex)
+	public void OnClickShop(int argIndex)
 	{
 		for (int i = 0; i < shopScrollview.Count; i++) {
 			shopScrollview [i].SetActive (false);

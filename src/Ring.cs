@@ -78,6 +78,11 @@ public class Ring : MonoBehaviour
                 {
                     colliderObject.enabled = true;
                 }
+
+                if (blinkController == null && this.transform.localPosition.y < blinkY)
+                {
+                    blinkController = StartCoroutine(Blink());
+                }
             }
         }
     }

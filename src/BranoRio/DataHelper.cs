@@ -6,7 +6,7 @@ namespace BranoRio
 {
     public static class DataHelper 
     {
-        public static byte[] ObjectToByteArray<T>(T target)
+        public static byte[] ObjectToByteArray<T>(this T target)
         {
             var bf = new BinaryFormatter();
             var ms = new MemoryStream();
@@ -15,7 +15,7 @@ namespace BranoRio
             return ms.ToArray();
         }
 
-        public static T ByteArrayToObject<T>(byte[] data)
+        public static T ByteArrayToObject<T>(this byte[] data)
         {
             var ms = new MemoryStream(data);
             var bf = new BinaryFormatter();
