@@ -33,6 +33,10 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
 
+        /// <summary>The live components of a type on active objects, oldest first.</summary>
+        public static Object[] FindObjectsOfType(Type type) =>
+            Engine.components.Where(c => type.IsInstanceOfType(c) && !c.destroyed && c.gameObject.activeInHierarchy).ToArray();
+
         public static void DontDestroyOnLoad(Object target)
         {
             // Only one scene is ever loaded here, so nothing is unloaded.
@@ -60,6 +64,9 @@ namespace UnityEngine
             Engine.objects.Add(this);
             foreach (var type in types.Where(t => t != typeof(RectTransform))) AddComponent(type);
         }
+
+        /// <summary>An active object by name.</summary>
+        public static GameObject Find(string name) => Engine.objects.LastOrDefault(o => o.name == name && o.activeInHierarchy);
 
         public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
