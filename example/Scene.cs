@@ -210,6 +210,7 @@ public static class Scene
 
         var freeze = Obj("Freeze", prefabs.transform, true, typeof(SpriteRenderer), typeof(PowerFreeze));
         Box(freeze, 10f, 10f, trigger: true);
+        freeze.transform.localScale = Vector3.zero;
         gamePlay.prefabFreeze = freeze;
         gamePlay.particleBallBlast = Obj("BallBlast", prefabs.transform, true, typeof(ParticleSystem));
         gamePlay.prefabPercentageText = Label("Percentage", prefabs.transform).gameObject;

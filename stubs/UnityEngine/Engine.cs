@@ -82,6 +82,12 @@ namespace UnityEngine
             for (float t = 0f; t < seconds - step / 2; t += step) Step(step);
         }
 
+        /// <summary>What the player sends every script, such as OnApplicationPause(true) or OnApplicationQuit.</summary>
+        public static void SendToAll(string message, params object[] args)
+        {
+            foreach (var behaviour in Live<MonoBehaviour>()) Send(behaviour, message, args);
+        }
+
         /// <summary>Destroys every object and clears the engine's static state, as a fresh start.</summary>
         public static void Reset()
         {
@@ -96,7 +102,7 @@ namespace UnityEngine
             Time.time = Time.deltaTime = 0f;
             Time.timeScale = 1f;
             PlayerPrefs.DeleteAll();
-            Input.Release();
+            Input.Reset();
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Application.targetFrameRate = -1;
             AudioListener.volume = 1f;

@@ -90,6 +90,12 @@ namespace UnityEngine
             _downFrame = Engine.frameCount + 1;
         }
 
+        internal static void Reset()
+        {
+            _pressed = false;
+            _downFrame = _upFrame = -1;
+        }
+
         public static void Release()
         {
             if (_pressed) _upFrame = Engine.frameCount + 1;
