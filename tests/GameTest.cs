@@ -57,11 +57,16 @@ public abstract class GameTest
         for (float t = 0f; !condition(); t += Host.FrameTime)
         {
             Assert.True(t < max, "waited too long");
+            // Task callbacks run on other threads; they get their turn.
+            System.Threading.Thread.Sleep(1);
             Step();
         }
     }
 
-    protected static bool Logged(string text) => UnityEngine.Debug.lines.Any(l => l.Contains(text));
+    protected static bool Logged(string text)
+    {
+        lock (UnityEngine.Debug.lines) return UnityEngine.Debug.lines.Any(l => l.Contains(text));
+    }
 
     /// <summary>Loads a level from the levels screen, unlocked first, and lets its rings settle.</summary>
     protected void PlayLevel(int level)

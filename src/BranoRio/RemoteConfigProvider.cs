@@ -37,8 +37,8 @@ namespace BranoRio
             FirebaseRemoteConfig.SetDefaults(_settings.Parameters);
             // A zero cache expiration asks for fresh values on every launch. Throttling by
             // Firebase ends up in the Failure branch.
-            FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero).ContinueWith(CompleteFetch);
             _fetchOperationFinished = false;
+            FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero).ContinueWith(CompleteFetch);
             StartCoroutine(FetchStatusMonitor());
         }
 

@@ -33,8 +33,12 @@ namespace UnityEngine
 
         private static void Write(string level, object message)
         {
-            lines.Add(level + message);
-            Console.WriteLine(level + message);
+            // Callbacks of tasks log from other threads.
+            lock (lines)
+            {
+                lines.Add(level + message);
+                Console.WriteLine(level + message);
+            }
         }
 
         public static void Log(object message, Object context = null) => Write("", message);
