@@ -7,16 +7,6 @@ using Xunit;
 /// <summary>One test for each game job of jobs.md (1 to 16), played through the example's scene.</summary>
 public class GameJobsTests : GameTest
 {
-    /// <summary>Makes the lowest ring the target of the given type and width; the others move out of the ball's path.</summary>
-    protected Ring Target(int type, float width)
-    {
-        var rings = Rings.OrderBy(r => r.transform.position.y).ToArray();
-        foreach (var other in rings.Skip(1)) other.transform.localPosition += new Vector3(2.5f, 0f, 0f);
-        rings[0].typeIndex = type;
-        rings[0].transform.localScale = new Vector3(width, width, 1f);
-        return rings[0];
-    }
-
     [Fact]
     public void Job01_FirstLaunchSetsDefaultsOpensTheDailyPrizeThenTheLobby()
     {
@@ -111,6 +101,13 @@ public class GameJobsTests : GameTest
         Assert.Single(Balls);
         Wait(0.3f);
         Assert.Equal(2, Balls.Length);
+
+        Play.isFastBlow = true;
+        Play.LoadGame(2);
+        Step();
+        Input.Press(Camera.main.WorldToScreenPoint(new Vector3(0f, -4f, 0f)));
+        Wait(1f);
+        Assert.InRange(Balls.Single().colliderRef.bounds.size.x, 0.95f, 1f);
     }
 
     [Fact]
@@ -145,6 +142,14 @@ public class GameJobsTests : GameTest
         y = ring.transform.localPosition.y;
         Play.BlastRingOnAds();
         Assert.Equal(y + 3f, ring.transform.localPosition.y, 3);
+
+        Play.isSlowDownRings = true;
+        Play.LoadGame(2);
+        Wait(1.2f);
+        ring = Rings.First();
+        y = ring.transform.localPosition.y;
+        Wait(1f);
+        Assert.Equal(y - Constant.ringSlowMoveSpeed, ring.transform.localPosition.y, 2);
     }
 
     [Fact]

@@ -80,6 +80,16 @@ public abstract class GameTest
     protected Ring[] Rings => Play.levelContainer.Cast<Transform>().Select(t => t.GetComponent<Ring>()).Where(r => r != null).ToArray();
     protected Ball[] Balls => Play.firedBallsContainer.transform.Cast<Transform>().Select(t => t.GetComponent<Ball>()).ToArray();
 
+    /// <summary>Makes the lowest ring the target of the given type and width; the others move out of the ball's path.</summary>
+    protected Ring Target(int type, float width)
+    {
+        var rings = Rings.OrderBy(r => r.transform.position.y).ToArray();
+        foreach (var other in rings.Skip(1)) other.transform.localPosition += new Vector3(2.5f, 0f, 0f);
+        rings[0].typeIndex = type;
+        rings[0].transform.localScale = new Vector3(width, width, 1f);
+        return rings[0];
+    }
+
     /// <summary>A press and release on the station; the fired ball is then given the width asked for.</summary>
     protected Ball Shoot(float width, float x = 0f)
     {
