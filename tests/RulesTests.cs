@@ -303,6 +303,17 @@ public class ServiceRulesTests : ServiceJobsTests
     }
 
     [Fact]
+    public void LeaderboardsSignInOnDemandOnceOnline()
+    {
+        Start(() => Application.internetReachability = NetworkReachability.NotReachable);
+        ServiceProvider.GameServices.ReportScore(50);
+        Assert.False(Social.localUser.authenticated);
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        ServiceProvider.GameServices.ReportScore(50);
+        Assert.Equal(50, GooglePlayGames.PlayGamesPlatform.Instance.BestScore("placeholder-leaderboard-id"));
+    }
+
+    [Fact]
     public void AnOwnedProductIsRestoredWhenTheStoreStartsAgain()
     {
         StartInLobby();
