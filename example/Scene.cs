@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 public static class Scene
 {
-    public const int BallSkins = 6, RingSkins = 5;
+    const int BallSkins = 6, RingSkins = 5;
     static readonly int[] ballPrices = { 0, 200, 300, 0, 500, 800 };
     static readonly int[] ringPrices = { 0, 150, 250, 0, 400 };
     static readonly int[] powerPrices = { 0, 150, 200, 300 };

@@ -12,18 +12,15 @@ namespace GooglePlayGames
     {
         public static PlayGamesPlatform Instance { get; private set; }
         private readonly Dictionary<string, long> _bestScores = new Dictionary<string, long>();
-        public PlayGamesClientConfiguration configuration { get; private set; }
-
         internal static void Reset() => Instance = null;
 
-        public static void InitializeInstance(PlayGamesClientConfiguration configuration) =>
-            Instance = new PlayGamesPlatform { configuration = configuration };
+        /// <summary>Saved games need no set-up here: the slots are in memory.</summary>
+        public static void InitializeInstance(PlayGamesClientConfiguration configuration) => Instance = new PlayGamesPlatform();
 
         public static PlayGamesPlatform Activate()
         {
-            if (Instance == null) InitializeInstance(new PlayGamesClientConfiguration.Builder().Build());
-            Social.Active = Instance;
-            return Instance;
+            Social.Active = Instance ?? new PlayGamesPlatform();
+            return (PlayGamesPlatform)Social.Active;
         }
 
         public ILocalUser localUser => this;
@@ -52,19 +49,10 @@ namespace GooglePlayGames.BasicApi
 {
     public class PlayGamesClientConfiguration
     {
-        public bool savedGamesEnabled { get; private set; }
-
         public class Builder
         {
-            private bool _savedGames;
-
-            public Builder EnableSavedGames()
-            {
-                _savedGames = true;
-                return this;
-            }
-
-            public PlayGamesClientConfiguration Build() => new PlayGamesClientConfiguration { savedGamesEnabled = _savedGames };
+            public Builder EnableSavedGames() => this;
+            public PlayGamesClientConfiguration Build() => new PlayGamesClientConfiguration();
         }
     }
 }
