@@ -340,6 +340,10 @@ public class ServiceRulesTests : ServiceJobsTests
         Assert.Equal("extra", reward);
     }
 
+    /// <summary>The cloud slot holds the listed entries, nothing (""), or bytes that are no list ("unreadable").</summary>
+    static void SetCloud(string cloud) =>
+        AndroidSavedGameClient.cloud[Slot] = cloud == "unreadable" ? new byte[] { 1, 2, 3 } : cloud == "" ? new byte[0] : cloud.Split(',').ToList().ObjectToByteArray();
+
     [Theory]
     [InlineData("b,c", "a,b", "b,c,a")]
     [InlineData("unreadable", "a,b", "a,b")]
@@ -347,7 +351,7 @@ public class ServiceRulesTests : ServiceJobsTests
     public void SyncToCloudWritesTheUnionOverTheSlot(string cloud, string local, string written)
     {
         StartInLobby();
-        AndroidSavedGameClient.cloud[Slot] = cloud == "unreadable" ? new byte[] { 1, 2, 3 } : cloud.Split(',').ToList().ObjectToByteArray();
+        SetCloud(cloud);
         if (local != "") StorageModule.SetSynchronizableHashSet(local.Split(',').ToList());
         ServiceProvider.GameServices.SyncToCloud(true);
         Assert.Equal(written, string.Join(",", Cloud));
@@ -360,7 +364,7 @@ public class ServiceRulesTests : ServiceJobsTests
     public void SyncFromCloudMergesTheSlotIntoTheLocalList(string cloud, string merged, string error)
     {
         StartInLobby();
-        AndroidSavedGameClient.cloud[Slot] = cloud == "unreadable" ? new byte[] { 1, 2, 3 } : cloud == "" ? new byte[0] : cloud.Split(',').ToList().ObjectToByteArray();
+        SetCloud(cloud);
         StorageModule.SetSynchronizableHashSet(new List<string> { "a", "b" });
         ServiceProvider.GameServices.SyncFromCloud();
         Assert.Equal(merged, string.Join(",", StorageModule.GetSynchronizableHashSet()));
