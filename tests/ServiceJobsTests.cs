@@ -103,12 +103,11 @@ public class ServiceJobsTests : GameTest
         Assert.Equal("none", bought);
         Assert.Equal("", ServiceProvider.Purchases.GetPriceDisplay(NoAds));
         UnityPurchasing.SetPrice(NoAds, 1.99m, "USD");
-        Assert.Equal((1.99, "1.99"), (ServiceProvider.Purchases.GetPrice(NoAds), ServiceProvider.Purchases.GetPriceDisplay(NoAds)));
+        Assert.Equal((1.99, "$1.99"), (ServiceProvider.Purchases.GetPrice(NoAds), ServiceProvider.Purchases.GetPriceDisplay(NoAds)));
 
         Assert.Equal(PurchaseProcessingResult.Complete, UnityPurchasing.CompletePurchase(NoAds));
         Assert.Equal(NoAds, bought);
         Assert.True(ServiceProvider.Purchases.HasProduct(NoAds));
-        Assert.True(Logged("Tenjin: transaction " + NoAds + " 1 x 1.99 USD"));
         ServiceProvider.Purchases.Restore();
         Assert.True(ServiceProvider.Ads.NoAdsActivated);
     }
@@ -120,11 +119,15 @@ public class ServiceJobsTests : GameTest
         ServiceProvider.Analytics.SendEvent("level won", "level", 3, true);
         Assert.True(Logged("Firebase Analytics: levelwon level=3"));
         Assert.True(Logged("Unity Analytics: levelwon [level, 3]"));
-        Assert.True(Logged("Tenjin: event levelwon"));
+        Assert.True(Logged("Tenjin: event levelwon 3"));
         ServiceProvider.Analytics.SendEvent("opened");
         Assert.True(Logged("Firebase Analytics: opened "));
         Assert.False(Logged("Tenjin: event opened"));
         Assert.False(Logged("user property"));
+
+        UnityPurchasing.SetPrice(NoAds, 2.49m, "EUR");
+        UnityPurchasing.CompletePurchase(NoAds);
+        Assert.True(Logged("Tenjin: transaction " + NoAds + " 1 x 2.49 EUR"));
     }
 
     [Fact]

@@ -91,7 +91,7 @@ namespace BranoRio
                 Firebase.Analytics.FirebaseAnalytics.LogEvent(name, firebasePayload);
 
                 Analytics.CustomEvent(name, payload);
-                if (sendToTenjin && _tenjin != null) _tenjin.SendEvent(name, payload.Values.ToString());
+                if (sendToTenjin && _tenjin != null) _tenjin.SendEvent(name, string.Join(",", payload.Values));
             }
         }
 
@@ -120,7 +120,6 @@ namespace BranoRio
         {
             try
             {
-                var ProductPriceString = product.metadata.localizedPriceString;
                 var ProductCurrencyCode = product.metadata.isoCurrencyCode;
                 // The receipt is JSON whose "Payload" is itself JSON holding "json" and
                 // "signature". This path reports it as an Android purchase.
@@ -133,9 +132,7 @@ namespace BranoRio
                 
 
                 string ProductId = product.definition.id;
-                double ProductPriceDouble = 0;
-                // If the localized price string isn't a plain number, the price stays 0.
-                double.TryParse(ProductPriceString, out ProductPriceDouble);
+                double ProductPriceDouble = (double) product.metadata.localizedPrice;
                 Dictionary<string, object> TransactionPayloadJsonDecoded =
                     (Dictionary<string, object>) MiniJson.JsonDecode(TransactionPayloadJsonString);
                 var Receipt = (string) TransactionPayloadJsonDecoded["json"];

@@ -3,6 +3,7 @@
 // test's own call (CompletePurchase, SetPrice) completes a purchase or gives a product a price.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json;
 using UnityEngine;
@@ -165,7 +166,10 @@ namespace UnityEngine.Purchasing
         {
             var metadata = _store.products.WithID(productId).metadata;
             metadata.localizedPrice = price;
-            metadata.localizedPriceString = price.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            // As a store shows it: the sign and separators of a country that pays in that currency.
+            var culture = CultureInfo.GetCultures(CultureTypes.SpecificCultures)
+                .FirstOrDefault(c => new RegionInfo(c.Name).ISOCurrencySymbol == currencyCode) ?? CultureInfo.InvariantCulture;
+            metadata.localizedPriceString = price.ToString("C", culture);
             metadata.isoCurrencyCode = currencyCode;
         }
 
