@@ -79,7 +79,7 @@ public class Ring : MonoBehaviour
                     colliderObject.enabled = true;
                 }
 
-                if (blinkController == null && this.transform.localPosition.y < blinkY)
+                if (blinkController == null && !isAlreadyRemoved && this.transform.localPosition.y < blinkY)
                 {
                     blinkController = StartCoroutine(Blink());
                 }

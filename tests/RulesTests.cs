@@ -49,6 +49,19 @@ public class GameRulesTests : GameTest
         Assert.True(flying == null);
     }
 
+    [Fact]
+    public void ARingHitAsItCrossesTheBlinkLineIsStillRemovedAndCounted()
+    {
+        StartInLobby();
+        PlayLevel(2);
+        var ring = Target(3, 1f);
+        ring.transform.localPosition = new Vector3(0f, -1f, 0f);
+        Shoot(0.95f);
+        Wait(2.5f);
+        Assert.True(ring == null);
+        Assert.Equal(1, Score.GoodPass);
+    }
+
     /// <summary>Brings an egg to the station by its threshold, after a plain ball that passes every ring.</summary>
     Ball NextBall(string kind)
     {
