@@ -41,7 +41,7 @@ public class CellBall : MonoBehaviour
     {
         GamePlayManager.del_OnBallShoped+=UnlockStatus;
 
-        // With no saved choice, ball 0 counts as active, so index 0 needs no purchase record.
+        // With no saved choice, ball 0 counts as active.
         activeIndex = PlayerPrefs.GetInt(Constant.prefasOfActiveBall, 0);
 
         if (activeIndex == ballIndex) {

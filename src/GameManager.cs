@@ -25,6 +25,9 @@ public class GameManager : MonoBehaviour
         if (PlayerPrefs.GetInt(Constant.prefasFirstUser) == 0)
         {
             PlayerPrefs.SetInt(Constant.prefasFirstUser, 1);
+            // The starting ball and ring are owned, so they can be chosen again after another.
+            PlayerPrefs.SetInt(string.Format(Constant.prefasPurchasedBall, 0), 1);
+            PlayerPrefs.SetInt(string.Format(Constant.prefasPurchasedRing, 0), 1);
             // Every power can be bought from the start: its countdown ends now.
             for (int i = 0; i < Constant.powerUnlockTime.Length; i++)
             {

@@ -226,11 +226,20 @@ public class GameRulesTests : GameTest
         StartInLobby();
         Score.RealDiamonds = gems;
         Click("PanelLobby.OnClickShop");
-        Click("PanelShop.OnClickShop", type == "CellBall" ? "0" : "1");
+        string tab = type == "CellBall" ? "0" : "1";
+        Click("PanelShop.OnClickShop", tab);
         Click(type + ".OnClickMe", cell);
         Assert.Equal(left, Score.RealDiamonds);
         string key = type == "CellBall" ? Constant.prefasPurchasedBall : Constant.prefasPurchasedRing;
         Assert.Equal(1, PlayerPrefs.GetInt(string.Format(key, cell.Last() - '0')));
+
+        // Used, then the starting one is chosen again once the shop has reopened.
+        Click(type + ".OnClickMe", cell);
+        Click("PanelShop.OnClickBack");
+        Click("PanelLobby.OnClickShop");
+        Click("PanelShop.OnClickShop", tab);
+        Click(type + ".OnClickMe", cell[..^1] + "0");
+        Assert.Equal(0, PlayerPrefs.GetInt(type == "CellBall" ? Constant.prefasOfActiveBall : Constant.prefasOfActiveRing));
     }
 
     [Fact]
