@@ -295,6 +295,11 @@ public class GamePlayManager : MonoBehaviour
                 Destroy(child.gameObject);
                 removed++;
             }
+            // A ball that fell due during the loss was skipped: every station readies one again.
+            else if (child.GetComponent<BlowStation>() != null)
+            {
+                child.GetComponent<BlowStation>().StartCoroutine("ReadyForNewBall");
+            }
         }
         scoreManager.GoodPass += removed;
         del_OnRowRemoved?.Invoke();

@@ -221,6 +221,8 @@ public class GameJobsTests : GameTest
     {
         StartInLobby();
         PlayLevel(2);
+        WaitUntil(() => Rings.Min(r => r.transform.position.y) < -1.9f);
+        Shoot(0.1f);
         WaitUntil(() => UI.curentState == UIState.ONEMORECHANCE);
         Assert.False(UI.panelOneMoreChance.transformNoThanks.gameObject.activeSelf);
         Wait(1.1f);
@@ -231,6 +233,8 @@ public class GameJobsTests : GameTest
         Assert.Equal(UIState.INGAME, UI.curentState);
         Assert.Equal(rings - 1, Rings.Length);
         Assert.Equal(1, Score.GoodPass);
+        Wait(0.6f);
+        Assert.Single(Balls, b => !b.colliderRef.enabled);
 
         WaitUntil(() => UI.curentState == UIState.ONEMORECHANCE);
         Wait(7.1f);
