@@ -376,8 +376,9 @@ public static class Scene
         Set(cell, "unlockDiamonds", price);
         Set(cell, "unlockAds", index != 0);
         Set(cell, "holderActive", Obj("ActiveMarker", cell.transform));
-        Set(cell, "txtStatus", Label("Status", cell.transform));
-        Set(cell, "objUnlock", Obj("Unlocked", cell.transform));
+        var unlocked = Obj("Unlocked", cell.transform);
+        Set(cell, "objUnlock", unlocked);
+        Set(cell, "txtStatus", Label("Status", unlocked.transform));
         Set(cell, "objLock", Obj("Locked", cell.transform));
     }
 }
