@@ -19,7 +19,8 @@ public static class Host
 
     public static void Main()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "example-save-" + Guid.NewGuid().ToString("N"));
+        // The saved game stays in save/ under the current folder between starts; delete it to start over.
+        Application.persistentDataPath = Path.GetFullPath("save");
         Scene.Build();
         Engine.Step(FrameTime);
         Console.WriteLine("commands: wait SECONDS | click Type.Method [arg] | down X Y | up | show");
@@ -38,6 +39,7 @@ public static class Host
                 Console.WriteLine("? " + e.Message);
             }
         }
+        Engine.SendToAll("OnApplicationQuit");
     }
 
     public static string Execute(string line)

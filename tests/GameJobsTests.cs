@@ -19,6 +19,21 @@ public class GameJobsTests : GameTest
         Assert.Equal(UIState.LOBBY, UI.curentState);
         Assert.True(UI.panelLobby.gameObject.activeInHierarchy);
         Assert.False(UI.panelDailyPrize.gameObject.activeInHierarchy);
+
+        // The next start on the same day finds the progress and opens the lobby.
+        Click("PanelLobby.OnClickPlay");
+        Step();
+        Click("UITutorial.OnClickSkip");
+        Wait(1.2f);
+        Shoot(0.995f);
+        Wait(3f);
+        int gems = Score.RealDiamonds;
+        Relaunch();
+        Start();
+        Assert.Equal((UIState.LOBBY, 1, gems), (UI.curentState, PlayerPrefs.GetInt(Constant.prefasDailyPrizeDay), Score.RealDiamonds));
+        Assert.Equal("3/99", Get<Text>(UI.panelLobby, "txtTotalStar").text);
+        Click("PanelLobby.OnClickPlay");
+        Assert.Equal(2, Play.lastLevel);
     }
 
     [Fact]

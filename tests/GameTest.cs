@@ -9,8 +9,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts the game afresh: the engine and the game's statics are reset, the example's
-/// scene is built and its first frame runs.
+/// Each test starts the game afresh in a save folder of its own: the engine and the game's statics
+/// are reset, the example's scene is built and its first frame runs.
 /// </summary>
 public abstract class GameTest
 {
@@ -21,12 +21,18 @@ public abstract class GameTest
 
     protected GameTest()
     {
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Relaunch();
+    }
+
+    /// <summary>As a new start of the program: the engine and the game's statics are reset; the save folder stays.</summary>
+    protected static void Relaunch()
+    {
         Engine.Reset();
         foreach (var type in typeof(GameManager).Assembly.GetTypes())
             foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
                 if (typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
         typeof(EasyMobile.GameServices).GetField("sSavedGameClient", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         UnityEngine.Random.InitState(7);
     }
 

@@ -101,7 +101,7 @@ namespace UnityEngine
             frameCount = 0;
             Time.time = Time.deltaTime = 0f;
             Time.timeScale = 1f;
-            PlayerPrefs.DeleteAll();
+            PlayerPrefs.Unload();
             Input.Reset();
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Application.targetFrameRate = -1;

@@ -1,8 +1,9 @@
-// Stand-in for Unity's engine services: Time, PlayerPrefs (in memory), Debug (console),
+// Stand-in for Unity's engine services: Time, PlayerPrefs (a file), Debug (console),
 // Application, JsonUtility, Input (set by the host), Camera, and the attributes.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -14,15 +15,36 @@ namespace UnityEngine
         public static float timeScale = 1f;
     }
 
+    /// <summary>Kept in a file under Application.persistentDataPath: read at first use, written at each change.</summary>
     public static class PlayerPrefs
     {
-        private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        private static Dictionary<string, object> _values;
+
+        private static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+
+        private static Dictionary<string, object> values => _values ??= Read();
+
+        private static Dictionary<string, object> Read()
+        {
+            if (!File.Exists(FilePath)) return new Dictionary<string, object>();
+            return JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(FilePath))
+                .ToDictionary(p => p.Key, p => p.Value.ValueKind == JsonValueKind.Number ? (object)p.Value.GetInt32() : p.Value.GetString());
+        }
+
+        /// <summary>Forgets what was read, as a new start of the program does; the file stays.</summary>
+        internal static void Unload() => _values = null;
 
         public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static void SetInt(string key, int value) => values[key] = value;
+        public static void SetInt(string key, int value) => Set(key, value);
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static void SetString(string key, string value) => values[key] = value;
-        public static void DeleteAll() => values.Clear();
+        public static void SetString(string key, string value) => Set(key, value);
+
+        private static void Set(string key, object value)
+        {
+            values[key] = value;
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(values));
+        }
     }
 
     public static class Debug
