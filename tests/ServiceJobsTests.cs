@@ -11,7 +11,7 @@ using Xunit;
 /// <summary>One test for each service job of jobs.md (17 to 24), through the scene's ServiceProvider.</summary>
 public class ServiceJobsTests : GameTest
 {
-    protected const string NoAds = "blowupheroes.noads";
+    protected static readonly string NoAds = new PurchasesSettings().Products[0].Id;
     protected const string Slot = "CloudSaveDefaultSlot";
 
     protected static List<string> Cloud => AndroidSavedGameClient.cloud[Slot].ByteArrayToObject<List<string>>();
