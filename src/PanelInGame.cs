@@ -55,6 +55,7 @@ public class PanelInGame : MonoBehaviour
     private Vector3 freezeMoveStartPos;
     private float freezePowerTime = 3.0f;
     private float freezePowerElapsedTime;
+    private Coroutine freezeCoroutine;
 
     private void Start()
     {
@@ -114,6 +115,8 @@ public class PanelInGame : MonoBehaviour
         txtLevelCurent.text = string.Format("{0}", GameManager.instance.gamePlayManager.lastLevel);
         txtNextLevel.text = string.Format("{0}", GameManager.instance.gamePlayManager.lastLevel + 1);
         GameManager.instance.gamePlayManager.isFreezePowerRun = false;
+        if (freezeCoroutine != null)
+            StopCoroutine(freezeCoroutine);
         transFreeze.gameObject.SetActive(false);
         tranFreezeMove.gameObject.SetActive(false);
     }
@@ -175,14 +178,16 @@ public class PanelInGame : MonoBehaviour
     internal void FreezeIconCollect(Vector3 argTarget)
     {
         argTarget.z = 0.0f;
-        // A new pickup clears the old fill, but any freeze coroutine already running is left
-        // going.
+        // A new pickup clears the old fill and stops the flight or freeze already running, so the
+        // new freeze gets its full time.
         imgFillFreeze.fillAmount = 0f;
         transFreeze.gameObject.SetActive(true);
 
         tranFreezeMove.position = mainCam.WorldToScreenPoint(argTarget);
 
-        StartCoroutine(CollectFreezeAnimation());
+        if (freezeCoroutine != null)
+            StopCoroutine(freezeCoroutine);
+        freezeCoroutine = StartCoroutine(CollectFreezeAnimation());
     }
 
     IEnumerator CollectFreezeAnimation() {
@@ -204,7 +209,7 @@ public class PanelInGame : MonoBehaviour
         tranFreezeMove.gameObject.SetActive(false);
 
         // Started as its own coroutine, so the freeze timer does not count the flight time.
-        StartCoroutine(FreezePowerRun());
+        freezeCoroutine = StartCoroutine(FreezePowerRun());
     }
 
     IEnumerator FreezePowerRun() {
@@ -222,8 +227,7 @@ public class PanelInGame : MonoBehaviour
 
         tranFreezeMove.gameObject.SetActive(false);
         transFreeze.gameObject.SetActive(false);
-        // ResetUpperBar also clears this flag, but a freeze coroutine still running will set it
-        // again.
+        // ResetUpperBar also clears this flag and stops the freeze of the last level.
         GameManager.instance.gamePlayManager.isFreezePowerRun = false;
     }
 }

@@ -182,11 +182,20 @@ public class GameJobsTests : GameTest
         Wait(2.2f);
         Assert.True(freeze == null);
         Assert.True(Play.isFreezePowerRun);
+
+        // A second pickup collected while the freeze runs gives three whole seconds again.
+        PlayerPrefs.SetInt(string.Format(Constant.prefasUnlockPower, 2), 1);
+        UnityEngine.Random.InitState(37);
+        Play.CreateFreezeInGame(new Vector3(0f, 0f, 0f));
+        freeze = Play.levelContainer.Cast<Transform>().Select(t => t.GetComponent<PowerFreeze>()).Single(p => p != null);
+        Shoot(0.5f);
+        WaitUntil(() => freeze == null);
         var ring = Rings.First();
         float y = ring.transform.position.y;
-        Wait(1f);
+        Wait(3f);
         Assert.Equal(y, ring.transform.position.y);
-        Wait(2.5f);
+        Assert.True(Play.isFreezePowerRun);
+        Wait(1f);
         Assert.False(Play.isFreezePowerRun);
     }
 
