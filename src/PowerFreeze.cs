@@ -37,8 +37,10 @@ public class PowerFreeze : MonoBehaviour
     {
         if(otherObj.tag == Constant.tagOfBall)
         {
-            // A ball hit shrinks the pickup over 0.25 s and then counts it as collected. Reaching
-            // the end line removes it without collecting.
+            // A ball hit shrinks the pickup over 0.25 s and then counts it as collected; its
+            // collider is off from the hit, so it is collected once. Reaching the end line removes
+            // it without collecting.
+            GetComponent<Collider2D>().enabled = false;
             StartCoroutine(FadeOnDestroy());
         }
         else if(otherObj.tag == Constant.tagOfEndLine)
