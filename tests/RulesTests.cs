@@ -296,7 +296,7 @@ public class ServiceRulesTests : ServiceJobsTests
     }
 
     [Fact]
-    public void ABadRemoteDelayIsLoggedAndLeavesNoDelay()
+    public void ABadRemoteDelayIsLoggedAndKeepsTheDelayItHad()
     {
         StartInLobby();
         ServiceProvider.RemoteConfig.Init();
@@ -307,6 +307,8 @@ public class ServiceRulesTests : ServiceJobsTests
         Step();
         Assert.False(ServiceProvider.Ads.ShowInter());
         Step();
+        Assert.False(ServiceProvider.Ads.ShowInter());
+        Wait(30f);
         Assert.True(ServiceProvider.Ads.ShowInter());
     }
 

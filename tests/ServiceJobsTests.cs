@@ -91,6 +91,26 @@ public class ServiceJobsTests : GameTest
         WaitUntil(() => fetches > 0);
         Assert.Equal(LastFetchStatus.Failure, FirebaseRemoteConfig.Info.LastFetchStatus);
         Assert.Equal("30", ServiceProvider.RemoteConfig.GetParameter("_minInterDelay"));
+
+        // The ads take their pacing from each fetch, also a pattern shorter than the one in use.
+        void Fetch(string pattern)
+        {
+            int before = fetches;
+            ServiceProvider.RemoteConfig.Init();
+            FirebaseRemoteConfig.SetDefaults(new Dictionary<string, object> { ["InterstitialPattern"] = pattern, ["_minInterDelay"] = "0" });
+            WaitUntil(() => fetches > before);
+        }
+        Fetch("0;1;1");
+        Assert.True(ServiceProvider.Ads.ShowInter());
+        Step();
+        Assert.False(ServiceProvider.Ads.ShowInter());
+        Step();
+        Assert.True(ServiceProvider.Ads.ShowInter());
+        Fetch("0;5");
+        Game.netWorkManager.adsHandler.ShowRewardedVideo("extra", result => { });
+        Step();
+        for (int skip = 0; skip < 5; skip++) Assert.False(ServiceProvider.Ads.ShowInter());
+        Assert.True(ServiceProvider.Ads.ShowInter());
     }
 
     [Fact]

@@ -52,10 +52,14 @@ namespace BranoRio
         private void InitFromRemoteConfig()
         {
             ParseInterPattern(ServiceProvider.RemoteConfig.GetParameter("InterstitialPattern"));
-            // If parsing fails, TryParse sets the delay to 0; it does not keep the previous value.
-            if (!float.TryParse(ServiceProvider.RemoteConfig.GetParameter("_minInterDelay"), out _minInterDelay))
+            // If parsing fails, the previous delay is kept.
+            if (!float.TryParse(ServiceProvider.RemoteConfig.GetParameter("_minInterDelay"), out var minInterDelay))
             {
                 Debug.LogError("Was not able to parse _minInterDelay parameter", this);
+            }
+            else
+            {
+                _minInterDelay = minInterDelay;
             }
         }
 
@@ -222,8 +226,9 @@ namespace BranoRio
             if (_interSkipsLeft <= 0)
             {
                 _frequenciesIndex++;
-                if (_frequenciesIndex >= _frequencies.Count) _frequenciesIndex = 1;
             }
+            // Also wraps an index that a shorter fetched pattern left past its end.
+            if (_frequenciesIndex >= _frequencies.Count) _frequenciesIndex = 1;
 
             _interSkipsLeft = _frequencies[_frequenciesIndex];
         }
