@@ -33,6 +33,7 @@ public class PanelLobby : MonoBehaviour {
 	private int totalEarnStar;
 
 	private bool isGiftAvailable;
+	private bool isGiftPaying;
 	private DateTime currentDate;
 	private DateTime oldDate;
 	private long tempLongTime;
@@ -74,6 +75,9 @@ public class PanelLobby : MonoBehaviour {
 		txtGiftDiamonds.enabled = false;
 		GiftTicToc();
 		InvokeRepeating("GiftTicToc", 1, 1);
+		// A gift whose gems had not landed when the lobby was hidden flies again and pays now.
+		if (isGiftPaying)
+			StartCoroutine ("DiamondBunchAnimation");
 	}
 
 	private void OnDisable()
@@ -143,6 +147,7 @@ public class PanelLobby : MonoBehaviour {
 			Utility.SaveCurentTime(Constant.prefasTimeUnlockGift, Constant.UnlockGiftTime[PlayerPrefs.GetInt(Constant.prefasGiftTimeIndex,0)]);
 			PlayerPrefs.SetInt (Constant.prefasGiftTimeIndex, 1);
 			isGiftAvailable = false;
+			isGiftPaying = true;
 			// Runs a tick straight away so the countdown appears without waiting up to a second.
 			GiftTicToc();
 			StartCoroutine ("DiamondBunchAnimation");
@@ -252,6 +257,7 @@ public class PanelLobby : MonoBehaviour {
 		txtGiftDiamonds.gameObject.GetComponent<Animation> ().Play ();
 
 		scoreManager.RealDiamonds = scoreManager.RealDiamonds + diamonds;
+		isGiftPaying = false;
 		ClearDiamondPrefab ();
 		uiManager.buttonGemCollect.Play ();
 
