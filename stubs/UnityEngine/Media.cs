@@ -73,6 +73,14 @@ namespace UnityEngine
         {
         }
     }
+
+    /// <summary>A Java class, for its static calls; no Java VM here either.</summary>
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className)
+        {
+        }
+    }
 }
 
 namespace UnityEngine.SocialPlatforms

@@ -8,7 +8,7 @@ namespace EasyMobile.Internal
 #if UNITY_ANDROID
         internal static void CallJavaStaticMethod(string className, string method, params object[] args)
         {
-            using (AndroidJavaObject clazz = new AndroidJavaObject(className))
+            using (AndroidJavaClass clazz = new AndroidJavaClass(className))
             {
                 clazz.CallStatic(method, args);
             }
@@ -16,7 +16,7 @@ namespace EasyMobile.Internal
 
         internal static T CallJavaStaticMethod<T>(string className, string method, params object[] args)
         {
-            using (AndroidJavaObject clazz = new AndroidJavaObject(className))
+            using (AndroidJavaClass clazz = new AndroidJavaClass(className))
             {
                 return clazz.CallStatic<T>(method, args);
             }
