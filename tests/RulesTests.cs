@@ -299,9 +299,8 @@ public class ServiceRulesTests : ServiceJobsTests
     public void ABadRemoteDelayIsLoggedAndKeepsTheDelayItHad()
     {
         StartInLobby();
-        ServiceProvider.RemoteConfig.Init();
-        FirebaseRemoteConfig.SetDefaults(new Dictionary<string, object> { ["InterstitialPattern"] = "0;1;x", ["_minInterDelay"] = "soon" });
-        WaitUntil(() => Logged("Was not able to parse _minInterDelay parameter"));
+        Fetch("0;1;x", "soon");
+        Assert.True(Logged("Was not able to parse _minInterDelay parameter"));
         Assert.True(Logged("Was not able to parse InterstitialPattern value"));
         Assert.True(ServiceProvider.Ads.ShowInter());
         Step();

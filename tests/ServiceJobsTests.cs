@@ -16,6 +16,21 @@ public class ServiceJobsTests : GameTest
 
     protected static List<string> Cloud => AndroidSavedGameClient.cloud[Slot].ByteArrayToObject<List<string>>();
 
+    /// <summary>A remote config fetch that brings these values, as a server would; it ends on a later frame.</summary>
+    protected static void Fetch(string pattern, string delay)
+    {
+        int fetches = 0;
+        ServiceProvider.RemoteConfig.FetchComplete += () => fetches++;
+        do
+        {
+            // A fetch that ends within Init has read the values before they are set: ask again.
+            fetches = 0;
+            ServiceProvider.RemoteConfig.Init();
+        } while (fetches > 0);
+        FirebaseRemoteConfig.SetDefaults(new Dictionary<string, object> { ["InterstitialPattern"] = pattern, ["_minInterDelay"] = delay });
+        WaitUntil(() => fetches > 0);
+    }
+
     [Fact]
     public void Job17_ServiceProviderStartsEveryServiceInOrder()
     {
@@ -93,20 +108,13 @@ public class ServiceJobsTests : GameTest
         Assert.Equal("30", ServiceProvider.RemoteConfig.GetParameter("_minInterDelay"));
 
         // The ads take their pacing from each fetch, also a pattern shorter than the one in use.
-        void Fetch(string pattern)
-        {
-            int before = fetches;
-            ServiceProvider.RemoteConfig.Init();
-            FirebaseRemoteConfig.SetDefaults(new Dictionary<string, object> { ["InterstitialPattern"] = pattern, ["_minInterDelay"] = "0" });
-            WaitUntil(() => fetches > before);
-        }
-        Fetch("0;1;1");
+        Fetch("0;1;1", "0");
         Assert.True(ServiceProvider.Ads.ShowInter());
         Step();
         Assert.False(ServiceProvider.Ads.ShowInter());
         Step();
         Assert.True(ServiceProvider.Ads.ShowInter());
-        Fetch("0;5");
+        Fetch("0;5", "0");
         Game.netWorkManager.adsHandler.ShowRewardedVideo("extra", result => { });
         Step();
         for (int skip = 0; skip < 5; skip++) Assert.False(ServiceProvider.Ads.ShowInter());
