@@ -144,7 +144,7 @@ public class Ball : MonoBehaviour
 
             // An exact 100 earns 5 diamonds. A shot exactly at the ring's minimum earns 2. Other
             // fits earn only the ring's own reward.
-            if (percentageValue == 100)
+            if (percentageValue == Constant.maxPercentage)
             {
                 uiManager.panelInGame.MasterAnimation("master!", Constant.ringColor[ringIndex]);
                 uiManager.panelInGame.txtGiftDiamonds.text = string.Format("+{0}", 5);
@@ -242,7 +242,7 @@ public class Ball : MonoBehaviour
 
     void ParticleOnDestroy()
     {
-        GameObject particle = (GameObject)Instantiate(gamePlayManager.particleBallBlast, transform.position, Quaternion.identity);
+        GameObject particle = Instantiate(gamePlayManager.particleBallBlast, transform.position, Quaternion.identity);
         // The blast uses the colour of the ring that was hit.
         particle.GetComponent<ParticleSystem>().startColor = Constant.ringColor[ringIndex];
         Destroy(particle, 1f);

@@ -16,8 +16,8 @@ public class Constant : MonoBehaviour {
 	public static int[] rewardDiamonds = { 4, 2, 3, 1, 5 };
 
 	/// <summary>
-	/// Channels are 0–255 values scaled to 0–1, e.g. 192f / 255f ≈ 0.753. The alpha 255 / 255 is
-	/// integer division and gives exactly 1.
+	/// Channels are 0–255 values scaled to 0–1, e.g. 192f / 255f ≈ 0.753. The alpha 255 / 255f
+	/// gives exactly 1.
 	/// </summary>
 	public static Color[] ringColor = new Color[]{
 		new Color(192f / 255f, 65f / 255f, 65f / 255f, 255 / 255f),
