@@ -4,11 +4,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One test for each game job of jobs.md (1 to 16), played through the example's scene.</summary>
+/// <summary>One test for each game job, played through the example's scene.</summary>
 public class GameJobsTests : GameTest
 {
     [Fact]
-    public void Job01_FirstLaunchSetsDefaultsOpensTheDailyPrizeThenTheLobby()
+    public void FirstLaunchSetsDefaultsOpensTheDailyPrizeThenTheLobby()
     {
         Start();
         Assert.Equal(UIState.DAILYPRIZE, UI.curentState);
@@ -37,7 +37,7 @@ public class GameJobsTests : GameTest
     }
 
     [Fact]
-    public void Job02_DailyPrizeOfTheFourthDayGivesGemsAndClaimGoesOn()
+    public void DailyPrizeOfTheFourthDayGivesGemsAndClaimGoesOn()
     {
         Start(() =>
         {
@@ -52,7 +52,7 @@ public class GameJobsTests : GameTest
     }
 
     [Fact]
-    public void Job03_LobbyShowsStarsOpensTheGiftAndPlaysTheLastLevel()
+    public void LobbyShowsStarsOpensTheGiftAndPlaysTheLastLevel()
     {
         StartInLobby(() => PlayerPrefs.SetInt(string.Format(Constant.prefasLevelsStar, 1), 3));
         Assert.Equal("3/99", Get<Text>(UI.panelLobby, "txtTotalStar").text);
@@ -78,7 +78,7 @@ public class GameJobsTests : GameTest
     }
 
     [Fact]
-    public void Job04_LevelsScreenShowsLocksAndStarsAndLoadsOnlyUnlockedLevels()
+    public void LevelsScreenShowsLocksAndStarsAndLoadsOnlyUnlockedLevels()
     {
         StartInLobby();
         PlayerPrefs.SetInt(Constant.prefasOfUnlockLevel, 2);
@@ -101,7 +101,7 @@ public class GameJobsTests : GameTest
     }
 
     [Fact]
-    public void Job05_HoldingAStationGrowsTheBallAndReleaseFiresItThenANewBallComes()
+    public void HoldingAStationGrowsTheBallAndReleaseFiresItThenANewBallComes()
     {
         StartInLobby();
         PlayLevel(2);
@@ -126,7 +126,7 @@ public class GameJobsTests : GameTest
     }
 
     [Fact]
-    public void Job06_AFittingBallRemovesTheRingAndItsGemsFlyToTheCounter()
+    public void AFittingBallRemovesTheRingAndItsGemsFlyToTheCounter()
     {
         StartInLobby();
         PlayLevel(2);
@@ -142,7 +142,7 @@ public class GameJobsTests : GameTest
     }
 
     [Fact]
-    public void Job07_RingsEnterDescendBlinkNearTheEndLineAndRiseOnARowRemoval()
+    public void RingsEnterDescendBlinkNearTheEndLineAndRiseOnARowRemoval()
     {
         StartInLobby();
         PlayLevel(2);
@@ -168,7 +168,7 @@ public class GameJobsTests : GameTest
     }
 
     [Fact]
-    public void Job08_AFreezePickupCollectedByABallStopsTheRingsForThreeSeconds()
+    public void AFreezePickupCollectedByABallStopsTheRingsForThreeSeconds()
     {
         StartInLobby();
         PlayerPrefs.SetInt(string.Format(Constant.prefasUnlockPower, 2), 1);
@@ -200,7 +200,7 @@ public class GameJobsTests : GameTest
     }
 
     [Fact]
-    public void Job09_HudCountsGemsFillsTheBarPastLevel32AndHomeGoesToTheLevels()
+    public void HudCountsGemsFillsTheBarPastLevel32AndHomeGoesToTheLevels()
     {
         StartInLobby();
         PlayLevel(33);
@@ -219,7 +219,7 @@ public class GameJobsTests : GameTest
     }
 
     [Fact]
-    public void Job10_WinningGivesStarsAndGemsUnlocksTheNextLevelAndOffersTripleGems()
+    public void WinningGivesStarsAndGemsUnlocksTheNextLevelAndOffersTripleGems()
     {
         StartInLobby();
         PlayLevel(1);
@@ -241,7 +241,7 @@ public class GameJobsTests : GameTest
     }
 
     [Fact]
-    public void Job11_ARingAtTheEndLineOffersOneMoreChanceWhoseVideoRemovesTheBottomRow()
+    public void ARingAtTheEndLineOffersOneMoreChanceWhoseVideoRemovesTheBottomRow()
     {
         StartInLobby();
         PlayLevel(2);
@@ -266,7 +266,7 @@ public class GameJobsTests : GameTest
     }
 
     [Fact]
-    public void Job12_LostScreenRetriesOffersVideosAndTypesAMessage()
+    public void LostScreenRetriesOffersVideosAndTypesAMessage()
     {
         StartInLobby();
         PlayLevel(2);
@@ -295,7 +295,7 @@ public class GameJobsTests : GameTest
         GameObject.Find(cell).transform.Cast<Transform>().Single(t => t.gameObject.name == "ActiveMarker").gameObject.activeSelf;
 
     [Fact]
-    public void Job13_ShopSellsABallForGemsAndMovesTheActiveMarkerWhenItIsUsed()
+    public void ShopSellsABallForGemsAndMovesTheActiveMarkerWhenItIsUsed()
     {
         StartInLobby();
         Score.RealDiamonds = 500;
@@ -313,7 +313,7 @@ public class GameJobsTests : GameTest
     }
 
     [Fact]
-    public void Job14_Level1GuideStartsTheTutorialRingAndTheShootHintLeadsToIt()
+    public void Level1GuideStartsTheTutorialRingAndTheShootHintLeadsToIt()
     {
         Start(() => Utility.SaveCurentTime(Constant.prefasTimeDailyPrize));
         Click("PanelLobby.OnClickPlay");
@@ -357,7 +357,7 @@ public class GameJobsTests : GameTest
     }
 
     [Fact]
-    public void Job15_RatingPromptOpensTheStoreOnLikeAndPlayResumes()
+    public void RatingPromptOpensTheStoreOnLikeAndPlayResumes()
     {
         StartInLobby();
         PlayLevel(6);
@@ -371,7 +371,7 @@ public class GameJobsTests : GameTest
     }
 
     [Fact]
-    public void Job16_BackgroundFitsTheCanvasAndTheFrameRateIs60()
+    public void BackgroundFitsTheCanvasAndTheFrameRateIs60()
     {
         Game = Scene.Build();
         ((RectTransform)UI.panelLobby.transform.parent).rect = new Rect(0f, 0f, 1440f, 1920f);

@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>One test for each service job of jobs.md (17 to 24), through the scene's ServiceProvider.</summary>
+/// <summary>One test for each service job, through the scene's ServiceProvider.</summary>
 public class ServiceJobsTests : GameTest
 {
     protected static readonly string NoAds = new PurchasesSettings().Products[0].Id;
@@ -32,7 +32,7 @@ public class ServiceJobsTests : GameTest
     }
 
     [Fact]
-    public void Job17_ServiceProviderStartsEveryServiceInOrder()
+    public void ServiceProviderStartsEveryServiceInOrder()
     {
         StartInLobby();
         Assert.True(StorageModule.IsInitialized);
@@ -47,7 +47,7 @@ public class ServiceJobsTests : GameTest
     }
 
     [Fact]
-    public void Job18_StorageKeepsValuesAndKeysAndSyncsToItsFileOnPauseFocusAndQuit()
+    public void StorageKeepsValuesAndKeysAndSyncsToItsFileOnPauseFocusAndQuit()
     {
         StartInLobby();
         StorageModule.SetValue("coins", 40);
@@ -74,7 +74,7 @@ public class ServiceJobsTests : GameTest
     }
 
     [Fact]
-    public void Job19_CloudSaveUploadsNewSynchronizableKeysAndMergesTheSlotBack()
+    public void CloudSaveUploadsNewSynchronizableKeysAndMergesTheSlotBack()
     {
         StartInLobby();
         StorageModule.SetSynchronizableKey("a");
@@ -86,7 +86,7 @@ public class ServiceJobsTests : GameTest
     }
 
     [Fact]
-    public void Job20_LeaderboardsShowAndKeepTheBestReportedScore()
+    public void LeaderboardsShowAndKeepTheBestReportedScore()
     {
         StartInLobby();
         ServiceProvider.GameServices.ShowLeaderboard();
@@ -97,7 +97,7 @@ public class ServiceJobsTests : GameTest
     }
 
     [Fact]
-    public void Job21_RemoteConfigKeepsItsDefaultsWhenTheFetchFailsAndReportsTheFetch()
+    public void RemoteConfigKeepsItsDefaultsWhenTheFetchFailsAndReportsTheFetch()
     {
         StartInLobby();
         int fetches = 0;
@@ -122,7 +122,7 @@ public class ServiceJobsTests : GameTest
     }
 
     [Fact]
-    public void Job22_APurchaseTheStoreCompletesIsConfirmedAndOwned()
+    public void APurchaseTheStoreCompletesIsConfirmedAndOwned()
     {
         StartInLobby();
         string bought = "none";
@@ -141,7 +141,7 @@ public class ServiceJobsTests : GameTest
     }
 
     [Fact]
-    public void Job23_EventsGoToFirebaseUnityAnalyticsAndTenjin()
+    public void EventsGoToFirebaseUnityAnalyticsAndTenjin()
     {
         StartInLobby();
         ServiceProvider.Analytics.SendEvent("level won", "level", 3, true);
@@ -159,7 +159,7 @@ public class ServiceJobsTests : GameTest
     }
 
     [Fact]
-    public void Job24_BannerShowsAndHidesInterstitialsArePacedAndVideosReward()
+    public void BannerShowsAndHidesInterstitialsArePacedAndVideosReward()
     {
         StartInLobby();
         ServiceProvider.Ads.ShowBanner();
