@@ -218,8 +218,8 @@ public class Ring : MonoBehaviour
     {
         juicyStart = this.transform.localPosition;
         // On entry the ring overshoots by 0.2 below its target over 0.4 s, settles back up over
-        // 0.1 s, and waits 0.5 s. With ringJuicyY = 1 and a start at y 6, it dips to 4.8 and ends
-        // at 5.
+        // 0.1 s, and waits 0.5 s. With ringJuicyY = 50 and a start at y 51, it dips to 0.8 and
+        // ends at 1.
         juicyTarget1 = juicyStart - new Vector3(0f, (Constant.ringJuicyY + 0.2f), 0f);
         juicyTarget2 = juicyStart - new Vector3(0f, Constant.ringJuicyY, 0f);
 
