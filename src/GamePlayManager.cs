@@ -126,7 +126,7 @@ public class GamePlayManager : MonoBehaviour
 
     internal int RingCount
     {
-        get { return GameManager.instance.levelCreator.levelData[lastLevel - 1].rings.Count; }
+        get { return levelData.rings.Count; }
     }
 
     internal void LoadGame(int argLevel)
